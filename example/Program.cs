@@ -14,8 +14,9 @@ foreach (string name in args[1].Split('/'))
 }
 InfinityWaveSpawner spawner = parent.gameObject.AddComponent<InfinityWaveSpawner>();
 spawner.IsSpawning = true;
-HealthContainer[] enemies = Enumerable.Range(0, int.Parse(args[2]) + int.Parse(args[3])).Select(i => spawner.Spawn()).ToArray();
-foreach (HealthContainer dead in enemies.Skip(int.Parse(args[2])))
+int alive = int.Parse(args[2]);
+HealthContainer[] enemies = Enumerable.Range(0, alive + int.Parse(args[3])).Select(i => spawner.Spawn()).ToArray();
+foreach (HealthContainer dead in enemies.Skip(alive))
 {
     spawner.Kill(dead);
 }
