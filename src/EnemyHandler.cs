@@ -75,7 +75,7 @@ namespace SpookyScarySkeletons
             // Sets up for reflection stuff
             FieldInfo DeadEnemies = InfWaveSpawnerType.GetField("_deadEnemies", BindingFlags.NonPublic | BindingFlags.Instance);
             List<HealthContainer> DeadEnemiesHCL = (List<HealthContainer>)DeadEnemies.GetValue(SkeletonsClass.InfWaveSpawner);
-            foreach (HealthContainer HC in DeadEnemiesHCL)
+            foreach (HealthContainer HC in DeadEnemiesHCL.ToList())
             {
                 // Makes setting up easier so I'm not going to set up the paths in a single line
                 GameObject Enemy = HC.gameObject.transform.parent.transform.parent.transform.parent.gameObject;

@@ -97,12 +97,12 @@ namespace SpookyScarySkeletons
             else
             {
                 // Any other scene is assumed to have the spawner at this default path; if it is
-                // missing, ObjWaveSpawner is null and GetComponent throws.
+                // missing, InfWaveSpawner is set to null.
                 ObjWaveSpawner = GameObject.Find("EnemiesSpawner/InfinityWaveSpawner");
                 ModCanBeActive = true;
             }
 
-            InfWaveSpawner = ObjWaveSpawner.GetComponent<InfinityWaveSpawner>();
+            InfWaveSpawner = ObjWaveSpawner?.GetComponent<InfinityWaveSpawner>();
         }
     }
 }

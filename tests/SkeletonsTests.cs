@@ -115,6 +115,8 @@ public class SkeletonsTests
         SkeletonsClass.SkeletonsFallApart.Value = fallApart;
         HealthContainer[] enemies = Level("Basement", Basement, 1, 2);
         enemies[2].HealthPercent = 0.5f;
+        Frames(1);
+        Spawner.Kill(enemies[0]);
         Frames(20);
         Assert.All(PartsShown(enemies[1]), shown => Assert.Equal(!fallApart, shown));
         Assert.All(PartsShown(enemies[2]), Assert.True);
