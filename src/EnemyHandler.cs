@@ -55,10 +55,10 @@ namespace SpookyScarySkeletons
             {
                 MelonLogger.Msg("Looped");
                 // Makes setting up easier so I'm not going to set up the paths in a single line
-                GameObject Enemy = HC.gameObject.transform.parent.transform.parent.transform.parent.gameObject;
+                GameObject Enemy = HC.transform.parent.parent.parent.gameObject;
                 // Fixed child indexes: a different enemy hierarchy throws or hides the wrong
                 // object.
-                GameObject MS = Enemy.transform.GetChild(1).transform.GetChild(6).gameObject;
+                GameObject MS = Enemy.transform.GetChild(1).GetChild(6).gameObject;
 
                 MS.SetActive(false);
             }
@@ -78,8 +78,8 @@ namespace SpookyScarySkeletons
             foreach (HealthContainer HC in DeadEnemiesHCL.ToList())
             {
                 // Makes setting up easier so I'm not going to set up the paths in a single line
-                GameObject Enemy = HC.gameObject.transform.parent.transform.parent.transform.parent.gameObject;
-                GameObject PB = Enemy.transform.GetChild(0).gameObject.transform.GetChild(1).gameObject;
+                GameObject Enemy = HC.transform.parent.parent.parent.gameObject;
+                GameObject PB = Enemy.transform.GetChild(0).GetChild(1).gameObject;
 
                 // Dead list entries are still checked, and only those at zero health or below lose
                 // these three parts.
