@@ -58,9 +58,9 @@ namespace SpookyScarySkeletons
                 GameObject Enemy = HC.transform.parent.parent.parent.gameObject;
                 // Fixed child indexes: a different enemy hierarchy throws or hides the wrong
                 // object.
-                GameObject MS = Enemy.transform.GetChild(1).GetChild(6).gameObject;
+                GameObject OuterLayer = Enemy.transform.GetChild(1).GetChild(6).gameObject;
 
-                MS.SetActive(false);
+                OuterLayer.SetActive(false);
             }
             MelonLogger.Msg("Finished looping\n");
 
@@ -79,15 +79,15 @@ namespace SpookyScarySkeletons
             {
                 // Makes setting up easier so I'm not going to set up the paths in a single line
                 GameObject Enemy = HC.transform.parent.parent.parent.gameObject;
-                GameObject PB = Enemy.transform.GetChild(0).GetChild(1).gameObject;
+                GameObject BodyParts = Enemy.transform.GetChild(0).GetChild(1).gameObject;
 
                 // Dead list entries are still checked, and only those at zero health or below lose
                 // these three parts.
                 if (HC.HealthPercent <= 0)
                 {
-                    PB.transform.GetChild(0).gameObject.SetActive(false);
-                    PB.transform.GetChild(10).gameObject.SetActive(false);
-                    PB.transform.GetChild(13).gameObject.SetActive(false);
+                    BodyParts.transform.GetChild(0).gameObject.SetActive(false);
+                    BodyParts.transform.GetChild(10).gameObject.SetActive(false);
+                    BodyParts.transform.GetChild(13).gameObject.SetActive(false);
                 }
 
                 // Waiting 0.1 seconds per dead enemy gives the one-by-one falling apart; ten dead
